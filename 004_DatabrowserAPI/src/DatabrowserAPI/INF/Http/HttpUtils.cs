@@ -5,7 +5,6 @@ using System.Net.Http.Headers;
 using System.Security.Authentication;
 using System.Xml.Linq;
 using DatabrowserAPI.INF.Domain.Constants;
-using DatabrowserAPI.INF.Extension;
 using Newtonsoft.Json;
 
 namespace DatabrowserAPI.INF.Http;

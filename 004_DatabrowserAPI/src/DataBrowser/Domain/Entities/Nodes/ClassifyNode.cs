@@ -1,8 +1,4 @@
-using DatabrowserAPI.Interfaces.Model;
-
 namespace DataBrowser.Domain.Entities.Nodes;
-
-using Enums.Node;
 
 /// <summary>
 /// Maps a node's data-access mode and visibility to a single node type; any pairing not listed
@@ -12,11 +8,11 @@ public static class ClassifyNode
 {
     public static NodeType GetNodeType(NodeVisibilityEnum nodeVisibility, NodeDataAccessEnum nodeDataAccess)
     {
-        if (nodeDataAccess == NodeDataAccessEnum.@public)
+        if (nodeDataAccess == NodeDataAccessEnum.all)
         {
             if (nodeVisibility == NodeVisibilityEnum.yes)
                 return NodeType.Public;
-            if (nodeVisibility == NodeVisibilityEnum.hidden)
+            if (nodeVisibility == NodeVisibilityEnum.no)
                 return NodeType.Hidden;
         }
 
@@ -24,7 +20,7 @@ public static class ClassifyNode
         {
             if (nodeVisibility == NodeVisibilityEnum.profiled)
                 return NodeType.Profiled;
-            if (nodeVisibility == NodeVisibilityEnum.hidden)
+            if (nodeVisibility == NodeVisibilityEnum.no)
                 return NodeType.ProfiledData;
         }
 

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using DatabrowserAPI.Interfaces.Model;
 
 namespace DatabrowserAPI.INF.Domain.Models;
 
