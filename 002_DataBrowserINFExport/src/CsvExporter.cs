@@ -6,7 +6,7 @@ using System.Dynamic;
 using Microsoft.Extensions.Logging;
 using DataBrowserAPI.JsonStat.Model.JsonStat.Extensions;
 using Attribute = DataBrowserAPI.JsonStat.Model.JsonStat.Extensions.Attribute;
-using DatabrowserAPI.INF.Domain;
+using Constants = DatabrowserAPI.INF.Domain.Constants;
 
 namespace DataBrowser.INF.Export;
 

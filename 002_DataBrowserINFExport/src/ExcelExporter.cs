@@ -1,5 +1,4 @@
 using DatabrowserAPI.Export.Interfaces;
-using DataBrowserAPI.JsonStat.Service;
 using DataBrowser.INF.Export.Interfaces;
 using Microsoft.Extensions.Logging;
 using Newtonsoft.Json;
@@ -62,7 +61,7 @@ public class ExcelExporter : CsvExcelExporter, IExporter
 
     public string Export(string json, ExportParameters parameters, ExportLayout layout, VariationParameters variationParameters, ExportConfig exportConfig)
     {
-        var filePath = InitExporter(json, parameters, layout, variationParameters, exportConfig);
+        var filePath = InitExporter(json, parameters, layout, variationParameters, exportConfig, ExporterType.Excel);
         // Must come before WorkBook is set and styles are created, because both are stored on this
         // object.
         _excelComponents = new ExcelComponents(parameters.EmptyCellPlaceHolder);
