@@ -11,7 +11,6 @@ using DataBrowser.DB.EFCore.Context;
 using DataBrowser.DB.EFCore.Utility;
 using DatabrowserAPI.JsonStat.DB.Factories;
 using DatabrowserAPI.JsonStat.DB.Interfaces.Factories;
-using DataBrowser.Entities.SQLite;
 using DataBrowser.Interfaces;
 using DataBrowser.Interfaces.Authorization;
 using DataBrowser.Interfaces.Cache;

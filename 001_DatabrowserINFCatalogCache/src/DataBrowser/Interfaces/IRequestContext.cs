@@ -1,0 +1,9 @@
+namespace DataBrowser.Interfaces;
+
+/// <summary>
+/// The host's state of the current request.
+/// </summary>
+public interface IRequestContext
+{
+    int NodeId { get; }
+}

@@ -1,0 +1,10 @@
+using DataBrowser.Interfaces.Authorization;
+
+namespace DataBrowser.AC.Caches;
+
+/// <summary>
+/// Clears the authorization database.
+/// </summary>
+public class ClearAuthDb : IClearAuthDb
+{
+}

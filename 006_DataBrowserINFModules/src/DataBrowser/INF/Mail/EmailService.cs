@@ -1,0 +1,10 @@
+using DataBrowser.Interfaces.Mail;
+
+namespace DataBrowser.INF.Mail;
+
+/// <summary>
+/// Sends e-mails.
+/// </summary>
+public class EmailService : IEmailService
+{
+}

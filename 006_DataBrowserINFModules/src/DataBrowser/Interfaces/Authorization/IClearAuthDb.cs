@@ -1,0 +1,8 @@
+namespace DataBrowser.Interfaces.Authorization;
+
+/// <summary>
+/// Clears the authorization database.
+/// </summary>
+public interface IClearAuthDb
+{
+}

@@ -1,0 +1,8 @@
+namespace DataBrowser.Interfaces.Cache;
+
+/// <summary>
+/// The dataflow data cache.
+/// </summary>
+public interface IDataflowDataCache
+{
+}

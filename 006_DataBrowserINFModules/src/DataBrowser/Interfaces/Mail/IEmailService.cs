@@ -1,0 +1,8 @@
+namespace DataBrowser.Interfaces.Mail;
+
+/// <summary>
+/// Sends e-mails.
+/// </summary>
+public interface IEmailService
+{
+}

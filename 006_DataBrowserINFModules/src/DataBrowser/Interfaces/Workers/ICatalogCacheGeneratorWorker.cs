@@ -1,0 +1,8 @@
+namespace DataBrowser.Interfaces.Workers;
+
+/// <summary>
+/// Generates the catalog cache.
+/// </summary>
+public interface ICatalogCacheGeneratorWorker
+{
+}

@@ -1,0 +1,8 @@
+namespace DataBrowser.Interfaces.Workers;
+
+/// <summary>
+/// Generates the dataflows' variables.
+/// </summary>
+public interface IDataflowVariablesGeneratorWorker
+{
+}

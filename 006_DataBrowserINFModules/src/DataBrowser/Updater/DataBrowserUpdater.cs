@@ -1,0 +1,10 @@
+using DatabrowserAPI.Interfaces.Updater;
+
+namespace DataBrowser.Updater;
+
+/// <summary>
+/// Updates the database.
+/// </summary>
+public class DataBrowserUpdater : IUpdater
+{
+}

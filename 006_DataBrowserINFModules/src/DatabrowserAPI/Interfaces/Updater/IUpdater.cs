@@ -1,0 +1,8 @@
+namespace DatabrowserAPI.Interfaces.Updater;
+
+/// <summary>
+/// Updates the database.
+/// </summary>
+public interface IUpdater
+{
+}

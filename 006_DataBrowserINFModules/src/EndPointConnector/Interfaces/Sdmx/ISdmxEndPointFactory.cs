@@ -1,0 +1,8 @@
+namespace EndPointConnector.Interfaces.Sdmx;
+
+/// <summary>
+/// Creates SDMX end points.
+/// </summary>
+public interface ISdmxEndPointFactory
+{
+}

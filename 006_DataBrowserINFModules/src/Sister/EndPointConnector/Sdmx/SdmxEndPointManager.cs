@@ -1,0 +1,10 @@
+using EndPointConnector.Interfaces.Sdmx;
+
+namespace Sister.EndPointConnector.Sdmx;
+
+/// <summary>
+/// Creates SDMX end points.
+/// </summary>
+public class SdmxEndPointManager : ISdmxEndPointFactory, ISdmxSpecificEndPointFactory
+{
+}
