@@ -8,6 +8,9 @@ using DataBrowser.Interfaces;
 using DataBrowser.Interfaces.Cache;
 using DataBrowser.Interfaces.Cache.Key;
 using DataBrowser.Interfaces.Configuration;
+using DataBrowser.INF.Export.Interfaces;
+using DatabrowserAPI.Export.Interfaces;
+using DataBrowserAPI.JsonStat.Model.JsonStat;
 using Microsoft.AspNetCore.Identity;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Configuration;
@@ -52,3 +55,18 @@ await catalogCache.Add("{\"categoryGroups\":[]}", key);
 Console.WriteLine($"Catalog read back: {await catalogCache.GetAsync(key)}");
 await catalogCache.ClearNodeCacheAsync(key.NodeId, key.Lang);
 Console.WriteLine($"Catalog after clearing: {await catalogCache.GetAsync(key) ?? "(none)"}");
+
+var json = File.ReadAllText(args[0]);
+var dimensions = JsonStatDataset.Deserialize(json).Id;
+var parameters = new ExportParameters
+{
+    LabelFormat = "LABEL_FORMAT_SELECTOR_FORMAT_NAME", DecimalNumber = -1, DecimalSeparator = ".", CsvSeparator = ",",
+    CsvTextQualifier = "\"", ObservationValueLabel = "Value", EmptyCellPlaceHolder = ""
+};
+var layout = new ExportLayout { Rows = dimensions.SkipLast(1).ToList(), Cols = [dimensions.Last()] };
+var exporterFactory = resolve.GetRequiredService<IExporterFactory>();
+foreach (var format in new[] { "csv", "excel" })
+{
+    var file = exporterFactory.GetExporter(format).Export(json, parameters, layout, null, null);
+    Console.WriteLine($"Exported {format}: {file} ({new FileInfo(file).Length} bytes)");
+}
