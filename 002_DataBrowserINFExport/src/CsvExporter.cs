@@ -15,10 +15,9 @@ public class CsvExporter : CsvExcelExporter, IExporter
     private readonly ILogger<CsvExporter> _logger;   
     private bool _exportAllCsvData;
     /// <summary>
-    /// These sets live on the instance and are only ever added to, so they persist across records
-    /// and across Export calls on the same instance. Because the labels set is filled on the first
-    /// record, later records see a clash on every dimension label. The comparisons ignore case, so
-    /// "Area" and "AREA" collide.
+    /// The column names and ids taken in the record being written; they are cleared for each record,
+    /// so every record is named the same way. The comparisons ignore case, so "Area" and "AREA"
+    /// collide.
     /// </summary>
     private HashSet<string> _usedLabels = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
     private HashSet<string> _usedIds = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
@@ -82,6 +81,9 @@ public class CsvExporter : CsvExcelExporter, IExporter
             //Create a new record
             if (!AreValidCoordinates(exportFilter, coordinate)) continue;
             var record = new ExpandoObject();
+            _usedLabels.Clear();
+            _usedIds.Clear();
+            _usedAttributeIds.Clear();
             //Write all the components of the record
             bool recordWritten = WriteDimensionsAndObservationValues(record, coordinate, observationValue, lstDimensionData, timeDimensionId,
                 variationDimensionData!);
@@ -228,6 +230,7 @@ public class CsvExporter : CsvExcelExporter, IExporter
                         break;
                     case "LABEL_FORMAT_SELECTOR_FORMAT_ID":
                         CsvComponents.AddProperty(record, dimensionId, propertyCode);
+                        _usedIds.Add(dimensionId);
                         break;
                     case "LABEL_FORMAT_SELECTOR_FORMAT_BOTH":
                         if (dimensionId == timeDimensionId)
@@ -297,12 +300,12 @@ public class CsvExporter : CsvExcelExporter, IExporter
             //Export the value of the attribute
             WriteAttribute(record, "OBS", attributeName, attributeId, attributeItem);
 
-            // In BOTH mode WriteAttribute already wrote an id column, so this adds a further
-            // column named by the raw id, holding the item id or an empty string when the
-            // observation has no value for this attribute.
+            // In BOTH mode this writes again the id column that WriteAttribute wrote, under its
+            // unique name, holding the item id or an empty string when the observation has no
+            // value for this attribute.
             if (_parameters.LabelFormat == "LABEL_FORMAT_SELECTOR_FORMAT_BOTH")
             {
-                string propertyName = attributeId;
+                string propertyName = GetUniqueAttributeId(attributeId, "OBS");
                 string propertyCode = "";
                 if (attributeItem != null)
                 {
@@ -486,6 +489,7 @@ public class CsvExporter : CsvExcelExporter, IExporter
             testLabel = $"{testLabel} ({counter++})";
         }
 
+        _usedLabels.Add(testLabel);
         return testLabel;
     }
 

@@ -583,9 +583,9 @@ public class ExcelExporter : CsvExcelExporter, IExporter
                 string[] dims = JsonConvert.DeserializeObject<string[]>(attribute.Relationship["dimensions"].ToString());
                 foreach (string dim in dims)
                 {
-                    // A relationship dimension that is not in the dataset is never added as a key,
-                    // so the following line then throws.
-                    if (_jsonStatDataset.Dimension.ContainsKey(dim) && !attrValues.ContainsKey(dim))
+                    // A relationship dimension that is not in the dataset is skipped.
+                    if (!_jsonStatDataset.Dimension.ContainsKey(dim)) continue;
+                    if (!attrValues.ContainsKey(dim))
                     {
                         attrValues.Add(dim, new List<string>());
                     }

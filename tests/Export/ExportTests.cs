@@ -31,9 +31,16 @@ public class ExportTests
         ReadAndDelete(Factory.GetExporter("csv").Export(json ?? Json, parameters, new ExportLayout { FiltersValue = filtersValue }, null, config),
             File.ReadAllLines);
 
-    private static XSSFWorkbook Excel(ExportLayout layout, ExportConfig config = null) =>
-        ReadAndDelete(Factory.GetExporter("Excel").Export(Json, Parameters(), layout, null, config),
+    private static XSSFWorkbook Excel(ExportLayout layout, ExportConfig config = null, string json = null) =>
+        ReadAndDelete(Factory.GetExporter("Excel").Export(json ?? Json, Parameters(), layout, null, config),
             path => new XSSFWorkbook(new MemoryStream(File.ReadAllBytes(path))));
+
+    private static string Patched(Action<JObject> patch)
+    {
+        JObject dataset = JObject.Parse(Json);
+        patch(dataset);
+        return dataset.ToString();
+    }
 
     private static T ReadAndDelete<T>(string path, Func<string, T> read)
     {
@@ -116,6 +123,28 @@ public class ExportTests
     }
 
     [Fact]
+    public void Csv_ClashingLabelsAndIds_KeepEveryColumnInEveryRecord()
+    {
+        // Two dimensions labelled alike, whose codes meet from the second record on.
+        string[] dimensions = Csv(Parameters(), json: Patched(d => d["dimension"]["INDICATOR"] = JObject.Parse(
+            """{ "label": "Territory", "category": { "index": ["IT", "FR"], "label": { "IT": "Population", "FR": "Births" } } }""")));
+        Assert.Equal("Territory;Territory (IT);Time;Value;Observation status;Source;Unit multiplier", dimensions[0]);
+        Assert.Equal("Population;Italy;2021;59,10;;Register;Thousands", dimensions[2]);
+
+        // An observation attribute named as the series attribute.
+        string[] names = Csv(Parameters(), json: Patched(d => d.SelectToken("extension.attributes.DF_DEMO.observation[0]")["name"] = "Source"));
+        Assert.Equal(new[] { "Indicator;Territory;Time;Value;Source;Source (SOURCE);Unit multiplier",
+            "Population;Italy;2020;59,60;Normal;Register;Thousands" }, names.Take(2));
+
+        // An observation attribute with a dimension's id.
+        string ids = Patched(d => d.SelectToken("extension.attributes.DF_DEMO.observation[0]")["id"] = "GEO");
+        Assert.Equal(new[] { "INDICATOR;GEO;TIME_PERIOD;Value;GEO (OBS);SOURCE;UNIT_MULT", "POP;IT;2020;59,60;A;REG;3" },
+            Csv(Parameters("LABEL_FORMAT_SELECTOR_FORMAT_ID"), json: ids).Take(2));
+        Assert.Equal("POP;Population;IT;Italy;2020;59,60;A;Normal;REG;Register;3;Thousands",
+            Csv(Parameters("LABEL_FORMAT_SELECTOR_FORMAT_BOTH"), json: ids)[1]);
+    }
+
+    [Fact]
     public void Excel_FilterLayout_GivesOneSheetPerFilterValueWithData()
     {
         Assert.Null(Factory.GetExporter("pdf"));
@@ -139,6 +168,16 @@ public class ExportTests
         ISheet france = workbook.GetSheet("France");
         Assert.Equal("Time | 2020 | 2022", Row(france, 3));
         Assert.Equal("Births; live | 735.2 | ..", Row(france, 6));
+    }
+
+    [Fact]
+    public void Excel_SeriesAttributeRelatedToADimensionNotInTheDataset_KeepsItsNote()
+    {
+        string json = Patched(d => d.SelectToken("extension.attributes.DF_DEMO.series[0].relationship")["dimensions"] = new JArray("GEO", "REGION"));
+
+        using XSSFWorkbook workbook = Excel(new ExportLayout { Rows = ["INDICATOR"], Cols = ["TIME_PERIOD"], Filters = ["GEO"] }, json: json);
+
+        Assert.Equal("Source: Register", Comment(workbook.GetSheet("Italy"), "A2"));
     }
 
     [Fact]

@@ -191,7 +191,8 @@ public sealed class NewsApiTests : IDisposable
     [Fact]
     public async Task Errors_ComeBackThroughTheMiddlewareAndTheServiceKeepsServing_SwaggerIsServed()
     {
-        HttpResponseMessage response = await Send(HttpMethod.Post, "/News?nodeIds=1,,2", _manager, News("x"));
+        // Translations lacking the exporter's columns.
+        HttpResponseMessage response = await Send(HttpMethod.Post, "/News/export/1/excel", null, new Dictionary<string, string>());
 
         Assert.Equal(HttpStatusCode.InternalServerError, response.StatusCode);
         Assert.NotEmpty((string)JObject.Parse(await response.Content.ReadAsStringAsync())["Message"][0]);

@@ -306,9 +306,9 @@ namespace News.API.Controllers
                 return BadRequest("List of nodes not defined");
             }
 
-            // Empty segments such as in "1,,2" reach int.Parse and throw, as do non-numeric ids.
+            // A list with an empty segment, such as "1,,2", or a non-numeric id is a bad request.
             var lstNodeidsStr = nodeIds.Split(',');
-            if (lstNodeidsStr == null || !lstNodeidsStr.Any())
+            if (lstNodeidsStr == null || !lstNodeidsStr.Any() || lstNodeidsStr.Any(id => !int.TryParse(id, out _)))
             {
                 _logger.LogDebug("List of nodes not defined");
 
@@ -363,7 +363,7 @@ namespace News.API.Controllers
             }
 
             var lstNodeidsStr = nodeIds?.Split(',');
-            if (lstNodeidsStr == null || !lstNodeidsStr.Any())
+            if (lstNodeidsStr == null || !lstNodeidsStr.Any() || lstNodeidsStr.Any(id => !int.TryParse(id, out _)))
             {
                 _logger.LogDebug("List of nodes not defined");
 

@@ -12,7 +12,7 @@ namespace News.API.Translations
 
         private static readonly Dictionary<string, string> NewsTypeEN = new ()
         {
-            { "data-updates", "Updated dates" },
+            { "data-updates", "Data updates" },
             { "new-functionality", "New functionality" },
             { "new-atlantes", "New atlantes" },
             { "event", "Event" },

@@ -24,14 +24,14 @@ namespace RMDataProvider.Model.DTO
         public TargetType Target { get; set; }
 
         /// <summary>
-        /// Fields missing from the input keep their current values, so this parses onto an existing
-        /// object rather than resetting it.
+        /// Fields missing from the input, or null in it, keep their current values, so this parses
+        /// onto an existing object rather than resetting it.
         /// </summary>
         public new void FromSdmxJson(String sdmxJson)
         {
             JObject jsonObject = JObject.Parse(sdmxJson);
             JToken token = jsonObject.SelectToken("Id");
-            if (token != null)
+            if (token != null && token.Type != JTokenType.Null)
             {
                 this.Id = token.ToString().Trim();
             }
@@ -43,7 +43,7 @@ namespace RMDataProvider.Model.DTO
                 this.Result = Boolean.Parse(token.ToString().Trim());
             }
             token = jsonObject.SelectToken("Message");
-            if (token != null)
+            if (token != null && token.Type != JTokenType.Null)
             {
                 this.Message = token.ToString().Trim();
             }

@@ -18,7 +18,7 @@ namespace RMDataProvider.Model.DTO
         {
             JObject jsonObject = JObject.Parse(sdmxJson);
             JToken token = jsonObject.SelectToken("Id");
-            if (token != null)
+            if (token != null && token.Type != JTokenType.Null)
             {
                 this.Id = token.ToString().Trim();
             }
