@@ -111,11 +111,9 @@ public class ExportTests
     [Fact]
     public void Csv_ValueAsArray_GivesEveryPositionWithNullsAsPlaceholder()
     {
-        JObject dataset = JObject.Parse(Json);
-        var values = (JObject)dataset["value"];
-        dataset["value"] = new JArray(Enumerable.Range(0, 18).Select(p => values[p.ToString()] ?? JValue.CreateNull()));
+        string json = Patched(d => d["value"] = new JArray(Enumerable.Range(0, 18).Select(p => d["value"][p.ToString()] ?? JValue.CreateNull())));
 
-        string[] lines = Csv(Parameters(), json: dataset.ToString());
+        string[] lines = Csv(Parameters(), json: json);
 
         Assert.Equal(19, lines.Length);
         Assert.Equal("Population;Italy;2020;59,60;Normal;Register;Thousands", lines[1]);
