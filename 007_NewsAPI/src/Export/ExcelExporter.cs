@@ -64,7 +64,7 @@ namespace News.API.Export
             // Components are recreated on each call so a second Export starts with a fresh
             // workbook.
             _excelComponents = new ExcelComponents("");
-            WorkBook = (XSSFWorkbook)new XSSFWorkbook();
+            WorkBook = new XSSFWorkbook();
             // Styles need the workbook, so they are created after it is assigned.
             CreateStyles();
             CurrentWorkSheet = CreateWorkSheet("News");
