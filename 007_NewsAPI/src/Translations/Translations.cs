@@ -35,9 +35,9 @@ namespace News.API.Translations
             // Both dictionaries use lowercase keys, so lookups are case-insensitive through
             // lowering.
             lang = lang.ToLowerInvariant();
-             if (!NewsTypeTranslation.TryGetValue(lang.ToLowerInvariant(), out Dictionary<string, string> apartmentTypes))
-                 apartmentTypes = NewsTypeTranslation[defaultLang];
-             if (!apartmentTypes.TryGetValue(newsType.ToLowerInvariant(), out string translation))
+             if (!NewsTypeTranslation.TryGetValue(lang, out Dictionary<string, string> newsTypes))
+                 newsTypes = NewsTypeTranslation[defaultLang];
+             if (!newsTypes.TryGetValue(newsType.ToLowerInvariant(), out string translation))
                  return newsType;
             return translation;
         }
