@@ -30,7 +30,7 @@ public static class HttpUtils
     public static string SendRequest(Uri requestUri, HttpMethod method, string token, object payload
         , AuthType authType, string userLang)
     {
-        HttpClient client = CreateHttpClient(null);
+        HttpClient client = CreateHttpClient();
         client.BaseAddress = requestUri;
         // The scheme name is the AuthType value's text, e.g. "Bearer <token>" for a member named
         // Bearer.
@@ -50,11 +50,11 @@ public static class HttpUtils
             // Payload must already be an HttpContent; any other object type fails the cast and
             // surfaces as GenericRequestException.
             if (method == HttpMethod.Post)
-                response = client.PostAsync(requestUri, payload != null ? (HttpContent)payload : null).Result;
+                response = client.PostAsync(requestUri, (HttpContent)payload).Result;
             else if (method == HttpMethod.Get)
                 response = client.GetAsync(requestUri).Result;
             else if (method == HttpMethod.Put)
-                response = client.PutAsync(requestUri, payload != null ? (HttpContent)payload : null).Result;
+                response = client.PutAsync(requestUri, (HttpContent)payload).Result;
             else if (method == HttpMethod.Delete)
                 response = client.DeleteAsync(requestUri).Result;
         }
@@ -140,8 +140,6 @@ public static class HttpUtils
     /// </summary>
     public static string ReadXmlContent(string xmlMsg)
     {
-        string error = null;
-
         try
         {
             XDocument xDoc = XDocument.Parse(xmlMsg);
@@ -149,7 +147,7 @@ public static class HttpUtils
         }
         catch
         {
-            return error;
+            return null;
         }
     }
 
