@@ -1067,13 +1067,12 @@ public class ExcelExporter : CsvExcelExporter, IExporter
                 var dimension = layoutHeader[i];
                 if (layoutHeaderValues.ContainsKey(dimension))
                 {
-                    var t_id = layoutHeaderValues[dimension][currentIndex].Id;
-                    dimensionsToCalc.Add(t_id);
+                    dimensionsToCalc.Add(layoutHeaderValues[dimension][currentIndex].Id);
                 }
             }
         }
 
-        return string.Join<string>(';', dimensionsToCalc);
+        return string.Join(';', dimensionsToCalc);
     }
 
     private List<string> GetHeaderLabel(HeaderValue header)
@@ -1161,8 +1160,8 @@ public class ExcelExporter : CsvExcelExporter, IExporter
                 }
                 attrFilterValue = string.Join("\n", currentFilterValues);
 
-                var filterLami = $"{filterTitle}:{dimValuesLabel}";
-                _excelComponents.WriteCellValue(firstRow + filterRow, firstCol, filterLami, ExcelCellStyles.AttributeFilterCellStyle,
+                var filterLine = $"{filterTitle}:{dimValuesLabel}";
+                _excelComponents.WriteCellValue(firstRow + filterRow, firstCol, filterLine, ExcelCellStyles.AttributeFilterCellStyle,
                     comments: attrFilterValue);
                 filterRow++;
             }
