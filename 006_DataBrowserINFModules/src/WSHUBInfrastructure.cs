@@ -88,7 +88,7 @@ namespace DataBrowser.INF.Modules
             // Path.Combine returns it unchanged if it is already rooted. Example: storagePath
             // "/data" and "Data Source=db/main.db" give "/data/db/main.db" on Linux.
             sqlConnectionBuilder.DataSource = Path.Combine(storagePath, sqlConnectionBuilder.DataSource).Replace('\\', Path.DirectorySeparatorChar)
-                .Replace('/', Path.DirectorySeparatorChar); ;
+                .Replace('/', Path.DirectorySeparatorChar);
 
             // Lazy-loading proxies apply only to the main context; the updater context loads
             // navigation properties only when asked.
