@@ -321,12 +321,12 @@ public class ExcelExporter : CsvExcelExporter, IExporter
                     // The coordinate value is the category position, and the key used is
                     // "dimensionId|position". Array.IndexOf looks for that same value, so it finds
                     // the first coordinate equal to it, not necessarily the non-null slot.
-                    var firstDimensionId = single.Coordinates.FirstOrDefault(p => p.HasValue).Value;
-                    var firstDimensionIndex = Array.IndexOf(single.Coordinates, firstDimensionId);
+                    var firstCategoryPosition = single.Coordinates.FirstOrDefault(p => p.HasValue).Value;
+                    var firstDimensionIndex = Array.IndexOf(single.Coordinates, firstCategoryPosition);
                     var dimensionId = GetDimensionId(firstDimensionIndex);
                     if (_jsonStatDataset.Id.Contains(dimensionId))
                     {
-                        var key = $"{dimensionId}|{firstDimensionId}";
+                        var key = $"{dimensionId}|{firstCategoryPosition}";
                         // Dictionary.Add throws if two single-dimension entries give the same key.
                         _seriesSingleDimensionAttributes.Add(key, attrValue);
                     }
@@ -489,10 +489,10 @@ public class ExcelExporter : CsvExcelExporter, IExporter
 
     private string GetDimensionValueLabelFromExtensionDataset(Attribute attribute, int valId)
     {
-        var dimensionId = attribute.Id;
-        var dimensionName = ToUpperCaseFirstLetter(attribute.Name);
+        var attributeId = attribute.Id;
+        var attributeName = ToUpperCaseFirstLetter(attribute.Name);
         AttributeItem attributeItem = attribute.Values[valId];
-        return GetFormattedValue(dimensionId, dimensionName, attributeItem.Id, attributeItem.Name,
+        return GetFormattedValue(attributeId, attributeName, attributeItem.Id, attributeItem.Name,
             _parameters.LabelFormat);
     }
 
@@ -611,8 +611,8 @@ public class ExcelExporter : CsvExcelExporter, IExporter
             .OrderBy(p => p.Index)
             .ToList())
         {
-            string position = string.Empty;
-            string positionDesc = string.Empty;
+            string categoryLabel = string.Empty;
+            string categoryCode = string.Empty;
             string dimensionLabel = string.Empty;
 
             var dimensionId = _jsonStatDataset.Id[p.Index];
@@ -621,14 +621,14 @@ public class ExcelExporter : CsvExcelExporter, IExporter
             dimensionLabel = dimension.Label;
             // The coordinate is a category position; it is turned into a code and then into that
             // code's label.
-            positionDesc = dimension.Category.CodeByPosition((long)p.Coordinate);
-            position = dimension.Category.Label[positionDesc];
+            categoryCode = dimension.Category.CodeByPosition((long)p.Coordinate);
+            categoryLabel = dimension.Category.Label[categoryCode];
 
             if (string.IsNullOrEmpty(dimensionLabel))
                 labels.Add("");
             else
             {
-                var formattedValuelabel = GetFormattedValue(positionDesc, position, _parameters.LabelFormat);
+                var formattedValuelabel = GetFormattedValue(categoryCode, categoryLabel, _parameters.LabelFormat);
 
                 var dimensionValuesLabel = $"{dimensionLabel}: {formattedValuelabel}";
                 labels.Add(dimensionValuesLabel);
@@ -1144,13 +1144,13 @@ public class ExcelExporter : CsvExcelExporter, IExporter
 
                 var currentFilterValues = new List<string>();
                 // Multi values
-                var dimensionPositions = dimensionValues.Split(',');
-                foreach (var dimPosDesc in dimensionPositions)
+                var categoryCodes = dimensionValues.Split(',');
+                foreach (var categoryCode in categoryCodes)
                 {
-                    string dimPosition = jsonDimension.Category.Label[dimPosDesc];
-                    dimValuesLabel.Append($" {GetDimensionValueLabel(dimension, dimPosDesc, dimPosition)}");
+                    string categoryLabel = jsonDimension.Category.Label[categoryCode];
+                    dimValuesLabel.Append($" {GetDimensionValueLabel(dimension, categoryCode, categoryLabel)}");
 
-                    var posIndex = jsonDimension.Category.Index[dimPosDesc];
+                    var posIndex = jsonDimension.Category.Index[categoryCode];
                     // Same "dimension|position" key as built in BuildSingleSeriesAttributesValues.
                     var posKey = $"{dimension}|{posIndex}";
                     if (_seriesSingleDimensionAttributes.TryGetValue(posKey, out string attrValue))
