@@ -353,9 +353,9 @@ namespace News.API.Controllers
         [ProducesResponseType(401)]
         public async Task<ActionResult> UpdateNewsAsync([FromBody] NewsDtoAllLang newsToUpdate, [FromQuery] string nodeIds)
         {
-            var news = await _newsContext.NewsEntities.AnyAsync(i => i.Id == newsToUpdate.Id);
+            var newsExists = await _newsContext.NewsEntities.AnyAsync(i => i.Id == newsToUpdate.Id);
 
-            if (!news)
+            if (!newsExists)
             {
                 _logger.LogDebug("News with id  {id} not found", newsToUpdate.Id);
 
@@ -376,11 +376,11 @@ namespace News.API.Controllers
             var allNodeIds = new HashSet<int>(newLstNodeIds);
 
             //get existing relations node news
-            var newsNodesForNodeId = _newsContext.NewsNodes.Where(n => n.NewsEntityId == newsToUpdate.Id);
+            var newsNodesForNewsId = _newsContext.NewsNodes.Where(n => n.NewsEntityId == newsToUpdate.Id);
             // The query is not materialized, so it is enumerated twice and hits the database each
             // time.
-            if (newsNodesForNodeId != null)
-                foreach (var newsNode in newsNodesForNodeId)
+            if (newsNodesForNewsId != null)
+                foreach (var newsNode in newsNodesForNewsId)
                 {
                     allNodeIds.Add(newsNode.NodeId);
                 }
@@ -395,8 +395,8 @@ namespace News.API.Controllers
 
             //delete previous relations
 
-            if (newsNodesForNodeId != null)
-                foreach (var newsNode in newsNodesForNodeId)
+            if (newsNodesForNewsId != null)
+                foreach (var newsNode in newsNodesForNewsId)
                 {
                     _newsContext.NewsNodes.Remove(newsNode);
                 }
@@ -442,17 +442,17 @@ namespace News.API.Controllers
                 return BadRequest($"News with id  {id} not found");
             }
 
-            var newsNodesForNodeId = _newsContext.NewsNodes.Where(n => n.NewsEntityId == id);
+            var newsNodesForNewsId = _newsContext.NewsNodes.Where(n => n.NewsEntityId == id);
 
             // An item without nodes cannot be authorized and therefore cannot be deleted here.
-            if (newsNodesForNodeId == null || !newsNodesForNodeId.Any())
+            if (newsNodesForNewsId == null || !newsNodesForNewsId.Any())
             {
                 _logger.LogDebug("News with id  {id} not associated to any node", id);
 
                 return BadRequest($"News with id  {id} not associated to any node");
             }
 
-            var lstNodeids = newsNodesForNodeId.Select(n => n.NodeId).ToList();
+            var lstNodeids = newsNodesForNewsId.Select(n => n.NodeId).ToList();
 
             var isAuthorized = VerifyAuthorization.IsAuthorized(lstNodeids, Request.Headers, _logger, "ManageNews",
                                                   _coreServiceConfig.Url);
@@ -463,7 +463,7 @@ namespace News.API.Controllers
             }
 
             // Relations are removed together with the item in a single save.
-            foreach (var newsNodeRel in newsNodesForNodeId)
+            foreach (var newsNodeRel in newsNodesForNewsId)
             {
                 _newsContext.NewsNodes.Remove(newsNodeRel);
             }
